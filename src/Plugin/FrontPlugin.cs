@@ -39,6 +39,20 @@ namespace Plugin
 
         public void Run(IContainer container, CompositeDisposable subscription)
         {
+            var operationService = container.Resolve<Resto.Front.Api.IOperationService>();
+            var viewService = container.Resolve<IViewService>();
+            var tipsService = container.Resolve<ITipsService>();
+
+            subscription.Add(operationService.AddButtonToPluginsMenu("N-Genius: settings",
+                x => viewService.ShowConfiguration(x.vm)));
+            subscription.Add(operationService.AddButtonToOrderEditScreen("N-Genius: tips", x =>
+            {
+                if (tipsService.IsConfigurePluginTips(x.os, x.order.Id))
+                {
+                    viewService.ShowTips(x.order);
+                    tipsService.AddTipsToOrder(x.os, x.order.Id);
+                }
+            }));
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ using Plugin.Sdk.Extensions;
 using Plugin.Sdk.Services;
 using Plugin.Sdk.Wpf;
 using Plugin.Sdk.Wpf.ViewModels;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api;
 using Resto.Front.Api.Exceptions;
 using System.Reactive.Linq;
@@ -24,7 +24,7 @@ using Resto.Front.Api.UI;
 
 namespace Plugin.App.Wpf.ViewModels
 {
-    public class ConfigurationViewModel: ReactiveObject, IRoutableViewModel
+    public partial class ConfigurationViewModel: ReactiveObject, IRoutableViewModel
     {
         private readonly IDialogService _dialogService;
         private readonly IOperationService _operationService;
@@ -35,10 +35,10 @@ namespace Plugin.App.Wpf.ViewModels
         
         private readonly CompositeDisposable _disposable = new CompositeDisposable();
 
-        [Reactive] public IViewManager ViewManager { get; set; }
-        [Reactive] public string Server { get; set; }
-        [Reactive] public string Port { get; set; }
-        [Reactive] public bool Debug { get; set; }
+        [Reactive] public partial IViewManager ViewManager { get; set; }
+        [Reactive] public partial string Server { get; set; }
+        [Reactive] public partial string Port { get; set; }
+        [Reactive] public partial bool Debug { get; set; }
 
         public ConfigurationViewModel(ILogger logger,
             IScreen screen,

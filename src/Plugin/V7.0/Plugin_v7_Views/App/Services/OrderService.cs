@@ -10,6 +10,7 @@ using Plugin.App.Enums;
 using Plugin.App.Helpers;
 using Plugin.App.Interfaces;
 using Plugin.App.Models;
+using Plugin.Sdk.Attributes;
 using Plugin.Sdk.Extensions;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
@@ -18,6 +19,7 @@ using Resto.Front.Api.Extensions;
 using Serilog;
 
 namespace Plugin.App.Services {
+    [Precreation]
     public class OrderService : IOrderService {
         #region Private
 

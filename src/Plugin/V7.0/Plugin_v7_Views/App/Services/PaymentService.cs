@@ -21,7 +21,7 @@ namespace Plugin.App.Services {
         public IPaymentType GetPayment(string paymentKey) {
             return _cache.GetOrAdd(
                 key: paymentKey,
-                factory: cacheEntity => {
+                addItemFactory: cacheEntity => {
                     IPaymentType result = default!;
                     _operationService.GetPaymentTypes().ToList().ForEach(payment => {
                         if (_operationService.GetPaymentSystemKey(payment).ToContains(paymentKey)) {

@@ -18,14 +18,15 @@ using Plugin.Sdk.Extensions;
 using Plugin.Sdk.Services;
 using Plugin.Sdk.Wpf.ViewModels;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Serilog;
 using Splat;
+using ILogger = Serilog.ILogger;
 
 namespace Plugin.App.Wpf.ViewModels {
-    public class TipsViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger {
+    public partial class TipsViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger {
         private          CultureInfo?     _cultureInfo;
         private readonly CompositeDisposable      _disposables;
         private readonly ITipsService             _tipsService;
@@ -34,11 +35,11 @@ namespace Plugin.App.Wpf.ViewModels {
         private readonly IOrder                   _order;
         private readonly NGeniusConfiguration     _configuration;
 
-        [Reactive] public IObservableCollection<ButtonData> Buttons   { get; set; } = default!;
-        [Reactive] public string                            Amount    { get; set; } = default!;
-        [Reactive] public string                            TipAmount { get; set; } = default!;
-        [Reactive] public string                            OrderSum  { get; set; } = default!;
-        [Reactive] public string                            InputValue { get; set; } = default!;
+        [Reactive] public partial IObservableCollection<ButtonData> Buttons   { get; set; } = default!;
+        [Reactive] public partial string                            Amount    { get; set; } = default!;
+        [Reactive] public partial string                            TipAmount { get; set; } = default!;
+        [Reactive] public partial string                            OrderSum  { get; set; } = default!;
+        [Reactive] public partial string                            InputValue { get; set; } = default!;
         private           decimal                             _tipValue { get; set; } = default!;
         public            ReactiveCommand<ButtonData, Unit>   InsertDataCommand    { get; set; } = default!;
         public            ReactiveCommand<Unit, Unit>         ExactAmountCommand   { get; set; } = default!;

@@ -1,0 +1,7 @@
+using Clients.NGenius.Models;
+
+namespace Clients.NGenius.Interfaces {
+    public interface INGeniusClient {
+        (ServerInformation serverInformation, ErrorMessage? errorMessage) GetInformation();
+    }
+}

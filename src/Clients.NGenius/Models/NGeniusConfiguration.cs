@@ -1,0 +1,7 @@
+namespace Clients.NGenius.Models {
+    public class NGeniusConfiguration {
+        public string Host  { get; set; } = string.Empty;
+        public int    Port  { get; set; }
+        public bool   Debug { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Clients.NGenius.Models {
+    public class ServerInformation {
+        public string MerchantName { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace Plugin.Sdk.Attributes {
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class PrecreationAttribute : Attribute { }
+}

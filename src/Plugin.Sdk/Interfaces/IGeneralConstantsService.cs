@@ -1,0 +1,5 @@
+namespace Plugin.Sdk.Interfaces {
+    public interface IGeneralConstantsService {
+        string IikoUserPin { get; }
+    }
+}

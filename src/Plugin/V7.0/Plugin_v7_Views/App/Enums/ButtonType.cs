@@ -1,0 +1,7 @@
+namespace Plugin.App.Enums {
+    public enum ButtonType {
+        Num,
+        Separation,
+        Clear
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Plugin.App.Interfaces {
+    public interface IOrderService : IDisposable {
+        T? GetExternalData<T>(Guid orderId, string key);
+    }
+}
