@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reactive.Disposables;
 using Autofac;
+using LazyCache;
+using LazyCache.Providers;
+using Microsoft.Extensions.Caching.Memory;
 using Plugin.App.Services;
 using Plugin.Sdk.Extensions.Builder;
 using Plugin.Sdk.Extensions.Container;
@@ -25,6 +28,7 @@ namespace Plugin.Tests
 
         protected PluginTest()
         {
+            CachingService.DefaultCacheProvider = new Lazy<ICacheProvider>(() => new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())));
             Host.Users.Add(new User { Pin = new GeneralConstantsService().IikoUserPin });
             PluginContext.Initialize(Host, Host, Host, Host);
             var plugin = new FrontPlugin();

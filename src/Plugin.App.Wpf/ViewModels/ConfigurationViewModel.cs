@@ -88,7 +88,7 @@ namespace Plugin.App.Wpf.ViewModels
                         "You can now use all the features of the N-Genius plugin",
                         "ok".ToUpper());
                     
-                    _dispatcher.Invoke(OnCloseHandler);
+                    _dispatcher.Invoke(DispatcherPriority.Send, (Action)OnCloseHandler);
                 }
                 catch (Exception ex)
                 {

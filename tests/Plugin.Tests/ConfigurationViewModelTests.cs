@@ -1,0 +1,66 @@
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using Autofac;
+using Clients.NGenius.Models;
+using NGenius.Terminal;
+using Plugin.App.Wpf.ViewModels;
+using Plugin.Sdk.Services;
+using Plugin.Sdk.Wpf.Interfaces;
+using ReactiveUI;
+using Resto.Front.Api.UI;
+using Xunit;
+
+namespace Plugin.Tests
+{
+    public class ConfigurationViewModelTests : PluginTest
+    {
+        private readonly RecordingDialogService _dialog = new RecordingDialogService();
+        private readonly ConfigurationViewModel _viewModel;
+
+        public ConfigurationViewModelTests()
+        {
+            _viewModel = Container.Resolve<ConfigurationViewModel>(
+                new TypedParameter(typeof(IScreen), null),
+                new TypedParameter(typeof(IViewManager), Host),
+                new TypedParameter(typeof(IDialogService), _dialog));
+            Assert.True(SpinWait.SpinUntil(() => _viewModel.Port is not null, 5000));
+        }
+
+        [Fact]
+        public void Load_shows_localhost_8085_and_Save_against_the_terminal_saves_and_notifies_success()
+        {
+            Assert.Equal("localhost", _viewModel.Server);
+            Assert.Equal("8085", _viewModel.Port);
+            var port = FreePort();
+            using (new Terminal(port, "Test merchant"))
+            {
+                _viewModel.Port = port.ToString();
+                _viewModel.SaveCommand.Execute(null);
+
+                Assert.True(_dialog.Titles.TryTake(out var title, 10000));
+                Assert.Equal("SETUP COMPLETED SUCCESSFULLY", title);
+            }
+
+            Assert.Equal(port, Container.Resolve<BaseConfigurationService<NGeniusConfiguration>>().Load().Port);
+        }
+
+        [Fact]
+        public void Save_against_a_closed_port_notifies_ERROR_and_saves_nothing()
+        {
+            _viewModel.Port = FreePort().ToString();
+            _viewModel.SaveCommand.Execute(null);
+
+            Assert.True(_dialog.Titles.TryTake(out var title, 10000));
+            Assert.Equal("ERROR", title);
+            Assert.False(File.Exists(Path.Combine(Host.ConfigsDirectoryPath, "n-genius_config.xml")));
+        }
+
+        private sealed class RecordingDialogService : IDialogService
+        {
+            public readonly BlockingCollection<string> Titles = new BlockingCollection<string>();
+
+            public void ShowNotification(string title, string message, string buttonText) => Titles.Add(title);
+        }
+    }
+}
