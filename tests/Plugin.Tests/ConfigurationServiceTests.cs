@@ -21,7 +21,7 @@ namespace Plugin.Tests
         {
             Assert.Equal(("localhost", 8085), Read(_configuration.Load()));
             WriteFile("base.n-genius_config.xml", "<NGeniusConfiguration><Host>base.terminal</Host><Port>9000</Port></NGeniusConfiguration>");
-            Assert.Equal(("base.terminal", 9000), Read(_configuration.Load()));
+            Assert.Equal(("base.terminal", 9000), Read(_configuration.Get()));
 
             _configuration.Save(new NGeniusConfiguration { Host = "terminal", Port = 9001, Debug = true });
 

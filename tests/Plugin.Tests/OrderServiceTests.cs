@@ -16,7 +16,6 @@ namespace Plugin.Tests
         [Fact]
         public void Published_data_is_written_to_the_order_as_json_read_back_and_removed()
         {
-            var orders = Container.Resolve<IOrderService>();
             var order = AddOrder(10m);
             var unknownOrderId = Guid.NewGuid();
             var data = new Dictionary<string, decimal> { ["tip"] = 2.5m };
@@ -27,6 +26,7 @@ namespace Plugin.Tests
 
             Assert.True(SpinWait.SpinUntil(() => order.ExternalData.ContainsKey("ngenius"), 7000));
             Assert.Equal(JsonConvert.SerializeObject(data, Formatting.Indented), order.ExternalData["ngenius"]);
+            var orders = Container.Resolve<IOrderService>();
             Assert.Equal(data, orders.GetExternalData<Dictionary<string, decimal>>(order.Id, "ngenius"));
             Assert.Null(orders.GetExternalData<Dictionary<string, decimal>>(unknownOrderId, "ngenius"));
 

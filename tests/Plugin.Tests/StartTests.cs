@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Autofac;
 using Clients.NGenius.Interfaces;
@@ -23,6 +25,12 @@ namespace Plugin.Tests
             Assert.NotNull(Container.Resolve<INGeniusClient>());
             Assert.Same(Container.Resolve<NGeniusConfigurationService>(),
                 Locator.Current.GetService<BaseConfigurationService<NGeniusConfiguration>>());
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            Container.Resolve<Serilog.ILogger>().Warning("Started {Plugin}", "N-Genius");
+            Console.SetOut(console);
+            Assert.Contains("WARN  Started \"N-Genius\"", log.ToString());
             Assert.Equal(new[] { "N-Genius: settings", "N-Genius: tips" }, Host.Buttons.OrderBy(caption => caption));
 
             Subscription.Dispose();
