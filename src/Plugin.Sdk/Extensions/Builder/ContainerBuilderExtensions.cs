@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Reactive.Disposables;
 using System.Reflection;
 using Autofac;
-using Plugin.Sdk.Extensions;
 using Plugin.Sdk.Interfaces;
-using IFrontPlugin = Plugin.Sdk.Interfaces.IFrontPlugin;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Security;
 using Serilog;
+using IFrontPlugin = Plugin.Sdk.Interfaces.IFrontPlugin;
 
 namespace Plugin.Sdk.Extensions.Builder {
     public static class ContainerBuilderExtensions {

@@ -5,7 +5,7 @@ using System.Reflection;
 using Newtonsoft.Json;
 
 namespace Plugin.Sdk.Extensions {
-    public static class Extensions {
+    public static class CommonExtensions {
         public static string ToJson(this object value, Formatting formatting) => JsonConvert.SerializeObject(value, formatting);
 
         public static bool ToContains(this string? value, string part) =>
