@@ -34,8 +34,9 @@ namespace Plugin.Sdk.Wpf.Extensions
 
         public static ContainerBuilder RegisterScreens(this ContainerBuilder builder, Assembly assembly)
         {
-            builder.RegisterTypes(assembly.GetLoadableTypes()).AsClosedTypesOf(typeof(IViewFor<>));
-            builder.RegisterTypes(assembly.GetLoadableTypes()).AssignableTo<IRoutableViewModel>().AsSelf();
+            var types = assembly.GetLoadableTypes();
+            builder.RegisterTypes(types).AsClosedTypesOf(typeof(IViewFor<>));
+            builder.RegisterTypes(types).AssignableTo<IRoutableViewModel>().AsSelf();
             builder.RegisterType<DialogService>().As<IDialogService>();
             return builder;
         }
