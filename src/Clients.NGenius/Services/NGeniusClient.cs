@@ -28,7 +28,9 @@ namespace Clients.NGenius.Services {
                 using var reader = new StreamReader(response.GetResponseStream());
                 var answer = reader.ReadToEnd();
                 if (_configuration.Debug) { _logger.Information("N-Genius answer {status}: {answer}", (int)response.StatusCode, answer); }
-                return (null!, JsonConvert.DeserializeObject<ErrorMessage>(answer) ?? new ErrorMessage { Message = e.Message });
+                ErrorMessage? errorMessage = null;
+                try { errorMessage = JsonConvert.DeserializeObject<ErrorMessage>(answer); } catch (JsonException) { }
+                return (null!, errorMessage ?? new ErrorMessage { Message = e.Message });
             } catch (Exception e) {
                 return (null!, new ErrorMessage { Message = e.Message });
             }

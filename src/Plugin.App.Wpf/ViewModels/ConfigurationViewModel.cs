@@ -102,14 +102,14 @@ namespace Plugin.App.Wpf.ViewModels
         
         private IObservable<Unit> Load()
         {
-            return Observable.StartAsync(() => Task.Factory.StartNew(() =>
+            return Observable.Start(() =>
             {
                 var configuration = _configurationService.Load();
 
                 this.Server = configuration.Host;
                 this.Port = configuration.Port.ToString();
                 this.Debug = configuration.Debug;
-            }));
+            }, RxApp.MainThreadScheduler);
         }
         
         public ICommand SaveCommand => _saveCommand;

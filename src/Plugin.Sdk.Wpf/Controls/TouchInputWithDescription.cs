@@ -25,6 +25,7 @@ namespace Plugin.Sdk.Wpf.Controls
         protected override void OnPreviewTouchUp(TouchEventArgs e)
         {
             base.OnPreviewTouchUp(e);
+            e.Handled = true;
             ShowKeyboard();
         }
 

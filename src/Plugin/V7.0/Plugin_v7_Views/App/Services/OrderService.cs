@@ -32,6 +32,7 @@ namespace Plugin.App.Services {
         private readonly ICredentials                      _credentials;
         private readonly ILogger                           _logger;
         private readonly Dictionary<ExternalDataOperation, OperationHandler> _operation;
+        private readonly object                            _gate = new();
 
         #endregion
 
@@ -41,12 +42,13 @@ namespace Plugin.App.Services {
             _logger           = logger;
             _operationService = operationService;
             _credentials      = credentials;
-            RxOrderSubject.ExternalData.Subscribe(OperationExternalDataHandler).DisposeWith(_disposables);
+            RxOrderSubject.ExternalData.Synchronize(_gate).Subscribe(OperationExternalDataHandler).DisposeWith(_disposables);
             _operation = new Dictionary<ExternalDataOperation, OperationHandler>() {
                 { ExternalDataOperation.Add, AddExternalDataHandler },
                 { ExternalDataOperation.Remove, RemoveExternalDataHandler }
             };
             Observable.Interval(TimeSpan.FromSeconds(5))
+                      .Synchronize(_gate)
                       .Subscribe(
                            _ => {
                                WriteExternalData();
