@@ -82,7 +82,7 @@ namespace Plugin.App.Services {
         }
 
         private void RemoveExternalData() {
-            var addedList = new List<OrderExternalData>();
+            var removedList = new List<OrderExternalData>();
             foreach (var data in _orderExternalDataRemoveList) {
                 try {
                     var order = _operationService.TryGetOrderById(data.OrderId) ?? throw new ArgumentNullException();
@@ -92,14 +92,14 @@ namespace Plugin.App.Services {
                         _credentials
                     );
                     _logger.Information("Remove external data to order - №{0} is success", order.Number);
-                    addedList.Add(data);
+                    removedList.Add(data);
                 } catch (Exception e) {
                     _logger.Error(e, "There was a problem Removing external data: {exMessage}", e.Message);
                 }
             }
 
-            if (addedList.Count > 0) {
-                _orderExternalDataRemoveList.Remove(addedList);
+            if (removedList.Count > 0) {
+                _orderExternalDataRemoveList.Remove(removedList);
             }
         }
 
