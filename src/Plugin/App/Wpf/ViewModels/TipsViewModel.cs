@@ -145,7 +145,7 @@ namespace Plugin.App.Wpf.ViewModels {
         private IObservable<Unit> LoadWindow() {
             return Observable.StartAsync(
                 async () => {
-                    CanPay = this.WhenAnyValue(x => x.Amount, Selector);
+                    CanPay = this.WhenAnyValue(x => x.Amount, CoversOrderSum);
                     this.WhenAnyValue(vm => vm.InputValue)
                         .Where(q => q is not null)
                         .Subscribe(ChangeInputValue)
@@ -162,7 +162,7 @@ namespace Plugin.App.Wpf.ViewModels {
                     _cultureInfo = _operationService.GetHostTerminalSettings().UICulture;
                     OrderSum     = $"Order: {_order.ResultSum:C}";
                     Amount       = $"{_order.ResultSum:C}";
-                    var buttons = new ObservableCollectionExtended<ButtonData>() {
+                    Buttons = new ObservableCollectionExtended<ButtonData>() {
                         new ButtonData {
                             Content = "1",
                             IsClean = false,
@@ -224,7 +224,6 @@ namespace Plugin.App.Wpf.ViewModels {
                             Type    = ButtonType.Clear
                         }
                     };
-                    Buttons = buttons;
                 }
             );
         }
@@ -233,7 +232,7 @@ namespace Plugin.App.Wpf.ViewModels {
             _logger.Warning(ex, "{e}", ex.Message);
         }
 
-        private bool Selector(string arg) {
+        private bool CoversOrderSum(string arg) {
             var amount = arg.ToDecimal(_cultureInfo!);
             if (_configuration.Debug) {
                 _logger.Information($"\r\nValue source amount: {arg} \r\n"
